@@ -45,6 +45,8 @@ public class DropDownMenuButton : Button
     /// </summary>
     public override void EndInit()
     {
+        base.EndInit();
+
         // This runs after XAML has applied its properties, so a menu set there is kept and only a
         // missing one is created.
         DropDownContextMenu ??= new();

@@ -10,6 +10,23 @@ namespace GarvoVio.Dialogs
     /// </summary>
     public partial class ImportDialog : Window
     {
+        /// <summary>
+        /// The merge options are usable only when the table already holds culture data.
+        /// </summary>
+        public bool LoadTypeEnable
+        {
+            get => loadType.IsEnabled;
+            set => loadType.IsEnabled = value;
+        }
+
+        public string FileName => txtFileName.Text;
+
+        /// <summary>
+        /// True: imported values replace those of keys already in the table; false: only new keys
+        /// are added.
+        /// </summary>
+        public bool IsOverWriteMode => OverWrite.IsChecked == true;
+
         public ImportDialog()
         {
             InitializeComponent();
@@ -17,6 +34,13 @@ namespace GarvoVio.Dialogs
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
+            // An empty or missing file keeps the dialog open.
+            if (!File.Exists(FileName))
+            {
+                MessageBoxEx.Show(this, LanguageResource.Value("FileNotExist"), LanguageResource.Value("FileError"), MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+            DialogResult = true;
         }
         private void btnFileSelect_Click(object sender, RoutedEventArgs e)
         {
@@ -60,9 +84,8 @@ namespace GarvoVio.Dialogs
                 // the error message.
                 if (File.Exists(data[0]))
                 {
-                    // Stores the folder of the dropped file rather than its full path, unlike the
-                    // browse button, which stores the file name.
-                    txtFileName.Text = Path.GetDirectoryName(data[0]);
+                    // Stores the dropped file's path, as the browse button does.
+                    txtFileName.Text = data[0];
                 }
                 else
                 {
