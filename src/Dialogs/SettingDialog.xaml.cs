@@ -50,6 +50,10 @@ public partial class SettingDialog : Window
         // The stored flag means use the list, so No Use gets its negation and Use gets the
         // negation of that.
         UnsupportUse.IsChecked = !(UnsupportNoUse.IsChecked = !Settings.Default.UseUntrans);
+
+        GASUrl.Text = Settings.Default.GasUrl;
+        BaseFile.Text = Settings.Default.lastBaseFile;
+        checkBox.IsChecked = Settings.Default.AddUnsupportCultureList;
     }
 
     private void btnOK_Click(object sender, RoutedEventArgs e)
@@ -78,6 +82,9 @@ public partial class SettingDialog : Window
 
         Settings.Default.GasTypeGet = Get.IsChecked ?? false;
         Settings.Default.UseUntrans = UnsupportUse.IsChecked ?? false;
+        Settings.Default.GasUrl = GASUrl.Text;
+        Settings.Default.lastBaseFile = BaseFile.Text;
+        Settings.Default.AddUnsupportCultureList = checkBox.IsChecked ?? false;
 
         Settings.Default.Save();
 
