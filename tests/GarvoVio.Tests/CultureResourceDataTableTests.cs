@@ -13,6 +13,9 @@ public class CultureResourceDataTableTests
         Assert.False(table.DefaultView.AllowNew);
         table.AddKey("NoCulture");
         Assert.False(table.HasCultureData);
+        var noRows = new CultureResourceDataTable();
+        noRows.Columns.Add("en");
+        Assert.False(noRows.HasCultureData);
 
         table.Columns.Add("en");
         var row = table.AddKey("Hello");
@@ -30,14 +33,6 @@ public class CultureResourceDataTableTests
         table.RemoveKey(row);
         Assert.Null(table.SearchKey("Hello"));
         Assert.True(table.IsModified);
-    }
-
-    [Fact]
-    public void HasCultureData_NeedsRows()
-    {
-        var table = new CultureResourceDataTable();
-        table.Columns.Add("en");
-        Assert.False(table.HasCultureData);
     }
 
     [Fact]
