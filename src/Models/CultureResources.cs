@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -63,7 +64,7 @@ public class CultureResources
     public CultureResourceDataTable CreateDataTable()
     {
         var table = new CultureResourceDataTable();
-        var rows = new Dictionary<string, System.Data.DataRow>();
+        var rows = new Dictionary<string, DataRow>();
 
         foreach (var culture in cultures)
         {
