@@ -176,10 +176,10 @@ public partial class SettingDialog : Window
         dlg.KeyFormat = (string?)KeyFormatList.SelectedItem ?? string.Empty;
         if (dlg.ShowDialog() == true)
         {
-            // The list entry is replaced by index, so the selected index must stay valid between
-            // showing the dialog and writing back.
-            KeyFormatList.SelectedItem = dlg.KeyFormat;
+            // Write the new text at the selected index first: selecting a text not yet in the list
+            // clears the selection, and replacing the entry drops it, so it is selected afterwards.
             ((ObservableCollection<string>)KeyFormatList.ItemsSource)[KeyFormatList.SelectedIndex] = dlg.KeyFormat;
+            KeyFormatList.SelectedItem = dlg.KeyFormat;
         }
     }
 
