@@ -257,11 +257,11 @@ namespace GarvoVio
 
                         if (System.IO.File.Exists(xamlFilePath))
                         {
-                            // An existing file is reloaded and its first node emptied of all
+                            // An existing file is reloaded and its root element emptied of all
                             // children and attributes, so old entries are dropped and the
                             // namespace attributes below are written fresh.
                             doc.Load(xamlFilePath);
-                            doc.FirstChild?.RemoveAll();
+                            doc.DocumentElement?.RemoveAll();
                         }
                         else
                         {
@@ -320,7 +320,7 @@ namespace GarvoVio
                                     stringElement.InnerText = getStr;
                                     
                                     // ついか
-                                    doc.FirstChild?.AppendChild(stringElement);
+                                    doc.DocumentElement?.AppendChild(stringElement);
                                 }
                             }
                         }
@@ -335,13 +335,14 @@ namespace GarvoVio
                 }
 
                 // Reached only if every file was written without an exception; after a failure the
-                // flag stays set, so the close prompt still appears.
+                // flag is set, so the close prompt still appears.
                 IsModified = false;
             }
             catch
             {
                 // Every exception lands here with one generic message. Files written before the
                 // failure stay on disk.
+                IsModified = true;
                 MessageBoxEx.Show(this, (string)LanguageResource.Value("FailedToSave"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
@@ -389,15 +390,20 @@ namespace GarvoVio
         /// <returns></returns>
         private MessageBoxResult ModifiCheckSave()
         {
-            // Either flag counts. Yes saves and returns Yes, No returns No so callers go on
-            // without saving, and Cancel tells callers to abort. Returns OK when nothing changed.
+            // Either flag counts. Yes saves and returns Yes, or Cancel when the save failed or was
+            // cancelled, No returns No so callers go on without saving, and Cancel tells callers to
+            // abort. Returns OK when nothing changed.
             if (this.IsModified || MyDataTable!.IsModified)
             {
                 MessageBoxResult result = MessageBoxEx.Show(this, (string)LanguageResource.Value("SaveCheck"),
                     (string)LanguageResource.Value("SaveConfirmation"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
 
                 if (result == MessageBoxResult.Yes)
+                {
                     Save();
+                    if (this.IsModified || MyDataTable!.IsModified)
+                        return MessageBoxResult.Cancel;
+                }
 
                 return result;
             }
@@ -559,9 +565,10 @@ namespace GarvoVio
             if (MessageBoxEx.Show(this, (string)LanguageResource.Value("ClearDataOK"),
                 (string)LanguageResource.Value("ClearData"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
             {
-                // After the clear is confirmed, only the table's own modified flag is checked. Yes
-                // goes through SaveAs, so the user always picks a location.
-                if (this.MyDataTable!.IsModified)
+                // After the clear is confirmed, both modified flags are checked. Yes goes through
+                // SaveAs, so the user always picks a location, and a failed or cancelled save keeps
+                // the data.
+                if (this.IsModified || this.MyDataTable!.IsModified)
                 {
                     MessageBoxResult mbr = MessageBoxEx.Show(this, (string)LanguageResource.Value("IsModified"),
                         (string)LanguageResource.Value("Modified"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
@@ -569,7 +576,11 @@ namespace GarvoVio
                     if (mbr == MessageBoxResult.Cancel)
                         return;
                     else if (mbr == MessageBoxResult.Yes)
+                    {
                         SaveAs();
+                        if (this.IsModified || this.MyDataTable!.IsModified)
+                            return;
+                    }
                 }
                 // An empty table replaces the data. Save, Save As and Add Key stay off until
                 // AddCulture adds a column, and the cleared BaseFolder routes the next Save to
@@ -578,6 +589,7 @@ namespace GarvoVio
                 btnSave.IsEnabled = btnSaveAs.IsEnabled = btnAddKey.IsEnabled = false;
                 BaseFolder = "";
                 SetTitle();
+                IsModified = false;
             }
         }
 
@@ -657,8 +669,10 @@ namespace GarvoVio
             {
                 List <String> cultureNames = new List<string>();
 
-                foreach(string cultureName in dlg.SelectedCultureNames)
-                    cultureNames.Add(cultureName);
+                // The full culture names, as the columns are named: the dialog's
+                // SelectedCultureNames gives "pt" for a "pt-BR" column.
+                foreach(CultureInfo cultureInfo in dlg.SelectedCultureInfos)
+                    cultureNames.Add(cultureInfo.Name);
      
                 // The confirmation lists the chosen cultures and says whether their files will be
                 // deleted or renamed, depending on CultureFileDelete.
@@ -673,7 +687,7 @@ namespace GarvoVio
                     // adds them.
                     var newDataTable = this.MyDataTable!.Copy();
 
-                    foreach (var cultureName in dlg.SelectedCultureNames)
+                    foreach (var cultureName in cultureNames)
                     {
                         newDataTable.Columns.Remove(cultureName);
 
@@ -862,9 +876,8 @@ namespace GarvoVio
                     // Adds the folder to the stored folder history before loading it.
                     FolderHistory.AddFolder(setDropPath);
 
-                    // Loads with the default base name "Language", whatever base name was used
-                    // before.
-                    LoadFolder(setDropPath);
+                    // Loads with the current base name, the one the check above used.
+                    LoadFolder(setDropPath, this.BaseFile);
                 }
             }
 
@@ -932,8 +945,9 @@ namespace GarvoVio
                 return;
             }
 
-            // The source culture is taken from the header of the selected cell's column.
-            var dataGridCellInfo = selectedCells[this.dataGrid.CurrentColumn.DisplayIndex];
+            // The source culture is taken from the header of the current cell's column, and the
+            // row is the current cell's row, the one whose text was read above.
+            var dataGridCellInfo = this.dataGrid.CurrentCell;
 
             String source = dataGridCellInfo.Column.Header.ToString() ?? "";
 
@@ -1338,11 +1352,13 @@ namespace GarvoVio
                                     // 新規追加なので、とりあえず全項目にコピーする
 
                                     var addRow = MyDataTable.AddKey(key);
-                                    // Values are copied by column position, up to the shorter of
-                                    // the two rows, and column 0, the key, is never copied.
-                                    for (var c = 1; c < addRow.ItemArray.Length && c < newRow.ItemArray.Length; c++)
+                                    // Values are copied by culture name into the table's columns
+                                    // of that culture; column 0, the key, is never copied, and
+                                    // cultures the table lacks are skipped.
+                                    for (var c = 1; c < newRow.ItemArray.Length; c++)
                                     {
-                                        addRow[c] = newRow[c];
+                                        if (MyDataTable.Columns.Contains(newDataTable.Columns[c].ColumnName))
+                                            addRow[newDataTable.Columns[c].ColumnName] = newRow[c];
                                     }
                                 }
                                 else
@@ -1351,9 +1367,10 @@ namespace GarvoVio
                                     // current values.
                                     if (dlg.IsOverWriteMode)
                                     {
-                                        for (var c = 1; c < oldRow.ItemArray.Length && c < newRow.ItemArray.Length; c++)
+                                        for (var c = 1; c < newRow.ItemArray.Length; c++)
                                         {
-                                            oldRow[c] = newRow[c];
+                                            if (MyDataTable.Columns.Contains(newDataTable.Columns[c].ColumnName))
+                                                oldRow[newDataTable.Columns[c].ColumnName] = newRow[c];
                                         }
                                     }
                                 }

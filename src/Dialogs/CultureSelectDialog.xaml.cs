@@ -13,7 +13,7 @@ namespace GarvoVio.Dialogs
     public partial class CultureSelectDialog : Window
     {
         private CultureInfo? SelectedCultureInfo { get => CultureList.SelectedItem as CultureInfo; set => CultureList.SelectedItem = value; }
-        private List<CultureInfo> SelectedCultureInfos
+        public List<CultureInfo> SelectedCultureInfos
         {
             get
             {

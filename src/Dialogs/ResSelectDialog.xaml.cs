@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -80,9 +81,18 @@ public partial class ResSelectDialog : Window
         else
         {
             // CreateDirectory also creates missing parent folders, so a nested path typed in save
-            // mode is made in one step.
-            if (!Directory.Exists(BaseFolder))
-                Directory.CreateDirectory(BaseFolder);
+            // mode is made in one step. An empty or invalid path is shown as a message and the
+            // dialog stays open.
+            try
+            {
+                if (!Directory.Exists(BaseFolder))
+                    Directory.CreateDirectory(BaseFolder);
+            }
+            catch (Exception ex)
+            {
+                MessageBoxEx.Show(this, ex.Message, LanguageResource.Value("FolderError"), MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
         }
 
         // Reached only after validation passes, so a folder that failed the checks is never added
