@@ -154,7 +154,7 @@ namespace GarvoVio
         /// </summary>
         private void SetTitle()
         {
-            this.Title = (string)LanguageResource.Value("AppName");
+            this.Title = LanguageResource.Value("AppName");
 
             if (!string.IsNullOrEmpty(this.BaseFolder))
             {
@@ -202,7 +202,7 @@ namespace GarvoVio
                 {
                     // Any failure to read or parse is shown as a message. The table bound before
                     // the call stays in place, but its columns have already been cleared.
-                    MessageBoxEx.Show(this, ex.Message, (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBoxEx.Show(this, ex.Message, LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
         }
@@ -251,7 +251,7 @@ namespace GarvoVio
                     String xamlFilePath = System.IO.Path.Combine(baseFolderName, baseFileName + "." + cultureName + ".xaml");
 
                     if (overwite || !System.IO.File.Exists(xamlFilePath) || (MessageBoxEx.Show(this, xamlFilePath + "\n" + LanguageResource.Value("OverWriteMessage"),
-                        (string)LanguageResource.Value("Confirm"), MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.Cancel))
+                        LanguageResource.Value("Confirm"), MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.Cancel))
                     {
                         var doc = new XmlDocument();
 
@@ -343,7 +343,7 @@ namespace GarvoVio
                 // Every exception lands here with one generic message. Files written before the
                 // failure stay on disk.
                 IsModified = true;
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("FailedToSave"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("FailedToSave"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 
@@ -395,8 +395,8 @@ namespace GarvoVio
             // abort. Returns OK when nothing changed.
             if (this.IsModified || MyDataTable!.IsModified)
             {
-                MessageBoxResult result = MessageBoxEx.Show(this, (string)LanguageResource.Value("SaveCheck"),
-                    (string)LanguageResource.Value("SaveConfirmation"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
+                MessageBoxResult result = MessageBoxEx.Show(this, LanguageResource.Value("SaveCheck"),
+                    LanguageResource.Value("SaveConfirmation"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
 
                 if (result == MessageBoxResult.Yes)
                 {
@@ -459,7 +459,7 @@ namespace GarvoVio
             // added and the message shows MaxContent.
             if(Valredex.License.AppLicense.ContentCheck(this.dataGrid.Items.Count) == false)
             {
-                MessageBoxEx.Show(this, LanguageResource.Format("NoMoreContent", Valredex.License.AppLicense.MaxContent), (string)LanguageResource.Value("Unregistered"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Format("NoMoreContent", Valredex.License.AppLicense.MaxContent), LanguageResource.Value("Unregistered"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -467,7 +467,7 @@ namespace GarvoVio
             // offered AddCulture; cancelling either step adds no key.
             if(this.dataGrid.Columns.Count <= 1)
             {
-                if (MessageBoxEx.Show(this, (string)LanguageResource.Value("DoAddCulture"), (string)LanguageResource.Value("NoCulture"), MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.Cancel)
+                if (MessageBoxEx.Show(this, LanguageResource.Value("DoAddCulture"), LanguageResource.Value("NoCulture"), MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.Cancel)
                     return;
 
                 if (!AddCulture()) return;
@@ -545,9 +545,9 @@ namespace GarvoVio
                 {
                     // Column 0 of the row is the key, which fills the placeholder of the localized
                     // confirmation text.
-                    var str = string.Format((string)LanguageResource.Value("DeleteKeyOK"), selectedRowView.Row.ItemArray[0]);
+                    var str = string.Format(LanguageResource.Value("DeleteKeyOK"), selectedRowView.Row.ItemArray[0]);
 
-                    if (MessageBoxEx.Show(this, str, (string)LanguageResource.Value("Delete"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
+                    if (MessageBoxEx.Show(this, str, LanguageResource.Value("Delete"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
                     {
                         MyDataTable!.RemoveKey(selectedRowView.Row);                    // キーを削除する
                     }
@@ -562,16 +562,16 @@ namespace GarvoVio
         /// <param name="e"></param>
         private void btnNew_Click(object sender, RoutedEventArgs e)
         {
-            if (MessageBoxEx.Show(this, (string)LanguageResource.Value("ClearDataOK"),
-                (string)LanguageResource.Value("ClearData"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
+            if (MessageBoxEx.Show(this, LanguageResource.Value("ClearDataOK"),
+                LanguageResource.Value("ClearData"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
             {
                 // After the clear is confirmed, both modified flags are checked. Yes goes through
                 // SaveAs, so the user always picks a location, and a failed or cancelled save keeps
                 // the data.
                 if (this.IsModified || this.MyDataTable!.IsModified)
                 {
-                    MessageBoxResult mbr = MessageBoxEx.Show(this, (string)LanguageResource.Value("IsModified"),
-                        (string)LanguageResource.Value("Modified"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
+                    MessageBoxResult mbr = MessageBoxEx.Show(this, LanguageResource.Value("IsModified"),
+                        LanguageResource.Value("Modified"), MessageBoxButton.YesNoCancel, MessageBoxImage.Information);
 
                     if (mbr == MessageBoxResult.Cancel)
                         return;
@@ -680,7 +680,7 @@ namespace GarvoVio
                 mes += "\n";
                 mes += Properties.Settings.Default.CultureFileDelete ? LanguageResource.Value("msgFileDelete") : LanguageResource.Value("msgFileRename");
 
-                if (MessageBoxEx.Show(this, mes, (string)LanguageResource.Value("Confirm"),
+                if (MessageBoxEx.Show(this, mes, LanguageResource.Value("Confirm"),
                     MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
                 {
                     // Columns are removed from a copy that is then rebound, just as AddCulture
@@ -769,7 +769,7 @@ namespace GarvoVio
 
                     if (MyDataTable!.KeyCheck(content, e.Row))
                     {
-                        MessageBoxEx.Show(this, LanguageResource.Value("KeyExists") + "\n" + content, (string)LanguageResource.Value("KeyError"), MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBoxEx.Show(this, LanguageResource.Value("KeyExists") + "\n" + content, LanguageResource.Value("KeyError"), MessageBoxButton.OK, MessageBoxImage.Information);
                         e.Cancel = true;                                    // 編集をキャンセル
 
                         // Reselecting the row and refocusing the editor are queued on the
@@ -785,7 +785,7 @@ namespace GarvoVio
                 }
 
                 // 正常に編集した。
-                if ((string)this.CurrentData != (string)content)
+                if (this.CurrentData != content)
                 {
                     // Marks the document modified only when the committed text differs from the
                     // text captured in dataGrid_BeginningEdit, so re-entering the same value
@@ -844,7 +844,7 @@ namespace GarvoVio
                 else
                 {
                     // ディレクトリとしてもファイルとしても見つからなかった
-                    MessageBoxEx.Show(this, (string)LanguageResource.Value("DropFolderError"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBoxEx.Show(this, LanguageResource.Value("DropFolderError"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
 
@@ -870,7 +870,7 @@ namespace GarvoVio
                     // still loads after the warning and gives an empty table.
                     if (Directory.GetFiles(setDropPath, this.BaseFileName).Length == 0)
                     {
-                        MessageBoxEx.Show(this, (string)LanguageResource.Value("NoXamlFile"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBoxEx.Show(this, LanguageResource.Value("NoXamlFile"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                     }
 
                     // Adds the folder to the stored folder history before loading it.
@@ -921,7 +921,7 @@ namespace GarvoVio
             // Translation needs the web service URL from settings; without it nothing is sent.
             if (string.IsNullOrEmpty(Settings.Default.GasUrl))
             {
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("NoGASUrl"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("NoGASUrl"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -931,7 +931,7 @@ namespace GarvoVio
             // source.
             if (this.dataGrid.CurrentColumn == null || selectedCells.Count == 0)
             {
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("SelectTrans"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("SelectTrans"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -941,7 +941,7 @@ namespace GarvoVio
 
             if (Text.Length == 0)
             {
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("SpaceNotTrans"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("SpaceNotTrans"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -954,7 +954,7 @@ namespace GarvoVio
             // The key column's header equals RowHeaderName, and key text is never translated.
             if (source.CompareTo(CultureResourceDataTable.RowHeaderName) == 0)
             {
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("KeyNotTrans"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("KeyNotTrans"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -962,7 +962,7 @@ namespace GarvoVio
             // the loop below, a target.
             if (Properties.Settings.Default.UseUntrans && Properties.Settings.Default.Untrans.Contains(source))
             {
-                MessageBoxEx.Show(this, (string)LanguageResource.Value("UnsupportCulture"), (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(this, LanguageResource.Value("UnsupportCulture"), LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -1168,7 +1168,7 @@ namespace GarvoVio
             }
 
             // Shown only after every row has been checked once without a match.
-            MessageBoxEx.Show(this, (string)LanguageResource.Value("NotFind"), (string)LanguageResource.Value("Search"), MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBoxEx.Show(this, LanguageResource.Value("NotFind"), LanguageResource.Value("Search"), MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         /// <summary>
@@ -1296,7 +1296,7 @@ namespace GarvoVio
                                 }
                                 catch (Exception x)
                                 {
-                                    MessageBoxEx.Show(this, LanguageResource.Value("KeyFormatError") + "\n" + x.Message, (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                                    MessageBoxEx.Show(this, LanguageResource.Value("KeyFormatError") + "\n" + x.Message, LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                                 }
                             }
                         }
@@ -1385,7 +1385,7 @@ namespace GarvoVio
                 {
                     // Any parse or merge failure is shown, and rows merged before the failure stay
                     // in the table.
-                    MessageBox.Show(x.Message, LanguageResource.Value("Error") as String);
+                    MessageBox.Show(x.Message, LanguageResource.Value("Error"));
                 }
 
             }

@@ -46,7 +46,7 @@ namespace GarvoVio.Dialogs
         {
             var dialog = new Microsoft.Win32.OpenFileDialog()
             {
-                Title = (string)LanguageResource.Value("SelectFolder"),
+                Title = LanguageResource.Value("SelectFolder"),
                 RestoreDirectory = true,     // 还原文件所在目录路径到原始路径
                 Filter = "CSV documents (.csv)|*.csv",
             };
@@ -89,7 +89,7 @@ namespace GarvoVio.Dialogs
                 }
                 else
                 {
-                    MessageBoxEx.Show(this, (string)Resources["DropFileError"], (string)LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBoxEx.Show(this, (string)Resources["DropFileError"], LanguageResource.Value("Error"), MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
         }

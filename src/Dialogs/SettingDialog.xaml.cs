@@ -192,7 +192,7 @@ public partial class SettingDialog : Window
     {
         if (-1 < KeyFormatList.SelectedIndex)
         {
-            var message = LanguageResource.Format("DeleteOK", (string)KeyFormatList.SelectedItem);
+            var message = LanguageResource.Format("DeleteOK", KeyFormatList.SelectedItem);
             if (MessageBoxEx.Show(this, message, LanguageResource.Value("Confirm"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
             {
                 var items = (ObservableCollection<string>)KeyFormatList.ItemsSource;

@@ -45,7 +45,7 @@ public partial class UnTransDialog : Window
             var Item = cultureList.SelectedItem.ToString();
             // ToString may return null, and only a confirmed delete removes the entry.
             if (Item != null
-                && MessageBoxEx.Show(this, LanguageResource.Format("DeleteCultureOK", Item), (string)LanguageResource.Value("Confirm"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                && MessageBoxEx.Show(this, LanguageResource.Format("DeleteCultureOK", Item), LanguageResource.Value("Confirm"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 Untrans.Remove(Item);
                 btnDelAll.IsEnabled = Untrans.Count > 0;
@@ -58,7 +58,7 @@ public partial class UnTransDialog : Window
 
     private void btnDelAll_Click(object sender, RoutedEventArgs e)
     {
-        if (MessageBoxEx.Show(this, (string)LanguageResource.Value("ClearDataOK"), (string)LanguageResource.Value("Confirm"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+        if (MessageBoxEx.Show(this, LanguageResource.Value("ClearDataOK"), LanguageResource.Value("Confirm"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
         {
             Untrans.Clear();
             btnDelAll.IsEnabled = false;
