@@ -53,7 +53,7 @@ public partial class SettingDialog : Window
 
         GASUrl.Text = Settings.Default.GasUrl;
         BaseFile.Text = Settings.Default.lastBaseFile;
-        checkBox.IsChecked = Settings.Default.AddUnsupportCultureList;
+        AddUnsupportCultureList.IsChecked = Settings.Default.AddUnsupportCultureList;
     }
 
     private void btnOK_Click(object sender, RoutedEventArgs e)
@@ -84,7 +84,7 @@ public partial class SettingDialog : Window
         Settings.Default.UseUntrans = UnsupportUse.IsChecked ?? false;
         Settings.Default.GasUrl = GASUrl.Text;
         Settings.Default.lastBaseFile = BaseFile.Text;
-        Settings.Default.AddUnsupportCultureList = checkBox.IsChecked ?? false;
+        Settings.Default.AddUnsupportCultureList = AddUnsupportCultureList.IsChecked ?? false;
 
         Settings.Default.Save();
 
