@@ -545,7 +545,7 @@ namespace GarvoVio
                 {
                     // Column 0 of the row is the key, which fills the placeholder of the localized
                     // confirmation text.
-                    var str = string.Format(LanguageResource.Value("DeleteKeyOK"), selectedRowView.Row.ItemArray[0]);
+                    var str = string.Format(LanguageResource.Value("DeleteKeyOK"), selectedRowView.Row.ItemArray[KeyColunmIndex]);
 
                     if (MessageBoxEx.Show(this, str, LanguageResource.Value("Delete"), MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
                     {
@@ -860,11 +860,9 @@ namespace GarvoVio
                         return;
 
 
-                    var recentFolders = GarvoVio.Properties.Settings.Default;
-
                     // Stores the dropped folder as the last base folder in settings; the settings
                     // are not saved here.
-                    recentFolders.lastBaseFolder = setDropPath;
+                    GarvoVio.Properties.Settings.Default.lastBaseFolder = setDropPath;
 
                     // The check uses the current BaseFile pattern. A folder without matching files
                     // still loads after the warning and gives an empty table.
@@ -1100,7 +1098,7 @@ namespace GarvoVio
             
             // With SearchFromKey only column 0 is searched; otherwise columns 0 through the last
             // grid column are.
-            int columnIndex = Properties.Settings.Default.SearchFromKey ? 0 : dataGrid.Columns.Count - 1;
+            int columnIndex = Properties.Settings.Default.SearchFromKey ? KeyColunmIndex : dataGrid.Columns.Count - 1;
 
             // For a case-insensitive search the search text is lowercased once here. In contains
             // mode each cell is lowercased below, and exact mode compares with ignoreCase.
@@ -1282,7 +1280,7 @@ namespace GarvoVio
 
                 if (selectedRowView != null)
                 {
-                    var key = selectedRowView.Row.ItemArray[0] as String;
+                    var key = selectedRowView.Row.ItemArray[KeyColunmIndex] as String;
 
                     if (key != null)
                     {
@@ -1343,7 +1341,7 @@ namespace GarvoVio
                         // known keys are changed only in overwrite mode.
                         foreach (DataRow newRow in newDataTable.Rows)
                         {
-                            var key = newRow[0].ToString();
+                            var key = newRow[KeyColunmIndex].ToString();
                             if (key != null)
                             {
                                 var oldRow = MyDataTable!.SearchKey(key);
